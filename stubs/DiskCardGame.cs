@@ -8,11 +8,11 @@ using UnityEngine;
 
 namespace DiskCardGame
 {
-    public enum Tribe { None, Squirrel, Bird, Canine, Hooved, Reptile, Insect }
+    public enum Tribe { None, Squirrel }
 
     public enum Ability { None, Flying, Sharp, Deathtouch, Submerge, TriStrike, Evolve, Transformer }
 
-    public enum AbilityMetaCategory { Part1Rulebook, Part1Modular }
+    public enum AbilityMetaCategory { Part1Modular }
 
     public enum MechanicsConcept { Totems }
 
@@ -38,12 +38,12 @@ namespace DiskCardGame
     {
         static readonly Dictionary<Ability, AbilityInfo> infos = new()
         {
-            [Ability.Flying] = new(4, AbilityMetaCategory.Part1Rulebook, AbilityMetaCategory.Part1Modular),
-            [Ability.Sharp] = new(2, AbilityMetaCategory.Part1Rulebook, AbilityMetaCategory.Part1Modular),
-            [Ability.Deathtouch] = new(6, AbilityMetaCategory.Part1Rulebook, AbilityMetaCategory.Part1Modular),
-            [Ability.Submerge] = new(1, AbilityMetaCategory.Part1Rulebook, AbilityMetaCategory.Part1Modular),
-            [Ability.Evolve] = new(0, AbilityMetaCategory.Part1Rulebook, AbilityMetaCategory.Part1Modular),
-            [Ability.TriStrike] = new(5, AbilityMetaCategory.Part1Rulebook),
+            [Ability.Flying] = new(4, AbilityMetaCategory.Part1Modular),
+            [Ability.Sharp] = new(2, AbilityMetaCategory.Part1Modular),
+            [Ability.Deathtouch] = new(6, AbilityMetaCategory.Part1Modular),
+            [Ability.Submerge] = new(1, AbilityMetaCategory.Part1Modular),
+            [Ability.Evolve] = new(0, AbilityMetaCategory.Part1Modular),
+            [Ability.TriStrike] = new(5),
             [Ability.Transformer] = new(3),
         };
 
