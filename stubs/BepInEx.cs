@@ -22,7 +22,7 @@ namespace BepInEx
     {
         public BepInDependency(string DependencyGUID, DependencyFlags Flags) { }
 
-        public enum DependencyFlags { HardDependency = 1, SoftDependency = 2 }
+        public enum DependencyFlags { HardDependency = 1 }
     }
 
     public class PluginInfo

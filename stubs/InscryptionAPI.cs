@@ -44,7 +44,7 @@ namespace InscryptionAPI.Card
 
         public static CardInfo AddTribes(this CardInfo card, params Tribe[] tribes)
         {
-            card.tribes.AddRange(tribes.Distinct().Except(card.tribes));
+            card.tribes.AddRange(tribes.Except(card.tribes));
             return card;
         }
 
