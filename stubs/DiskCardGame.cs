@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace DiskCardGame
 {
-    public enum Tribe { None, Squirrel }
+    public enum Tribe { None, Squirrel, Bird, Canine, Hooved, Reptile, Insect }
 
     public enum Ability { None, Flying, Sharp, Deathtouch, Submerge, TriStrike, Evolve, Transformer }
 

@@ -54,6 +54,9 @@ public class GameTests
         return new BuildTotemSequencer().GenerateTotemChoices(new BuildTotemNodeData(), seed);
     }
 
+    // the tops the game and the plug-in offer, less Squirrel
+    static Tribe[] AllTops => [Tribe.Bird, Tribe.Canine, Tribe.Hooved, Tribe.Reptile, Tribe.Insect, Plugin.FelineTribe, Plugin.AquaticTribe, Plugin.UndeadTribe, Plugin.RodentTribe];
+
     static string Pattern(List<ItemData> choices) => string.Concat(choices.Select(choice => choice is TotemTopData ? 'T' : 'B'));
 
     static Tribe[] Tops(List<ItemData> choices) => [.. choices.OfType<TotemTopData>().Select(top => top.prerequisites.tribe)];
@@ -61,26 +64,29 @@ public class GameTests
     [Fact]
     public void TotemNode_BeforeTheMechanic_OffersTopsOnlyWithAnOwnedBottom()
     {
-        Assert.Equal([Tribe.Squirrel, Plugin.UndeadTribe, Plugin.RodentTribe], Tops(Choices(false, [], [Ability.Sharp], true)).Order());
-        Assert.Equal("TBT", Pattern(Choices(false, [], [Ability.Sharp])));
+        Assert.Equal([Tribe.Squirrel, Plugin.UndeadTribe, Plugin.RodentTribe], Tops(Choices(false, AllTops.Except([Plugin.UndeadTribe, Plugin.RodentTribe]).ToArray(), [Ability.Sharp], true)).Order());
+        Assert.Equal("TTT", Pattern(Choices(false, [], [Ability.Sharp])));
         Assert.Equal("BBB", Pattern(Choices(false, [], [])));
     }
 
     [Fact]
     public void TotemNode_OnceLearned_OffersWhatTheRunLacks()
     {
-        for (int seed = 0; seed < 10; seed++)
+        HashSet<Tribe> offered = [];
+        for (int seed = 0; seed < 40; seed++)
         {
             List<ItemData> choices = Choices(true, [Plugin.UndeadTribe], [Ability.Sharp], true, seed);
             Assert.Contains(Pattern(choices), new[] { "TBT", "TBB" });
-            Assert.All(Tops(choices), top => Assert.Contains(top, new[] { Plugin.RodentTribe, Tribe.Squirrel }));
+            offered.UnionWith(Tops(choices));
             Assert.Equal(Tops(choices).Distinct(), Tops(choices));
             Ability[] bottoms = [.. choices.OfType<TotemBottomData>().Select(bottom => bottom.effectParams.ability)];
             Assert.All(bottoms, bottom => Assert.Contains(bottom, new[] { Ability.Flying, Ability.Deathtouch, Ability.Submerge, Ability.Evolve }));
             Assert.Equal(bottoms.Distinct(), bottoms);
             // one tribe left: one top, however many the roll asks for
-            Assert.Equal([Plugin.RodentTribe], Tops(Choices(true, [Plugin.UndeadTribe], [Ability.Sharp], false, seed)));
+            Assert.Equal([Plugin.RodentTribe], Tops(Choices(true, AllTops[..^1], [Ability.Sharp], false, seed)));
         }
+        // every top the run lacks, the game's and the plug-in's alike
+        Assert.Equal(AllTops.Append(Tribe.Squirrel).Except([Plugin.UndeadTribe]).Order(), offered.Order());
         Assert.Equal("TBT", Pattern(Choices(true, [], [Ability.Sharp])));
         Assert.Equal("TBB", Pattern(Choices(true, [Plugin.UndeadTribe], [])));
     }

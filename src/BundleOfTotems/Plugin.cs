@@ -145,9 +145,16 @@ namespace BundleOfTotems
         [HarmonyPrefix, HarmonyPatch(typeof(BuildTotemSequencer), "GenerateTotemChoices")]
         public static bool GenerateTotemChoicesPatch(ref BuildTotemSequencer __instance, ref List<ItemData> __result, BuildTotemNodeData nodeData, int randomSeed)
         {
-            // basically the same as the vanilla code, but removes totems already in the run to add undead tribe and prevent overflow
+            // basically the same as the vanilla code, but removes totems already in the run to add this mod's tribes and prevent overflow
             List<Tribe> tribes = new List<Tribe>
             {
+                Tribe.Bird,
+                Tribe.Canine,
+                Tribe.Hooved,
+                Tribe.Reptile,
+                Tribe.Insect,
+                FelineTribe,
+                AquaticTribe,
                 UndeadTribe,
                 RodentTribe
             };
