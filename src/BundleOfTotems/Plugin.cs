@@ -133,6 +133,7 @@ namespace BundleOfTotems
             CardExtensions.CardByName(CardManager.BaseGameCards, "Amalgam").AddTribes(FelineTribe);
             CardExtensions.CardByName(CardManager.BaseGameCards, "Amalgam").AddTribes(AquaticTribe);
             CardExtensions.CardByName(CardManager.BaseGameCards, "Amalgam").AddTribes(UndeadTribe);
+            CardExtensions.CardByName(CardManager.BaseGameCards, "Amalgam").AddTribes(RodentTribe);
         }
 
         public static void AddRodentTribeToSquirrels()
