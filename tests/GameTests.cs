@@ -83,7 +83,7 @@ public class GameTests
             Assert.All(bottoms, bottom => Assert.Contains(bottom, new[] { Ability.Flying, Ability.Deathtouch, Ability.Submerge, Ability.Evolve }));
             Assert.Equal(bottoms.Distinct(), bottoms);
             // one tribe left: one top, however many the roll asks for
-            Assert.Equal([Plugin.RodentTribe], Tops(Choices(true, AllTops[..^1], [Ability.Sharp], false, seed)));
+            Assert.Equal([Plugin.RodentTribe], Tops(Choices(true, AllTops.Except([Plugin.RodentTribe]).ToArray(), [Ability.Sharp], false, seed)));
         }
         // every top the run lacks, the game's and the plug-in's alike
         Assert.Equal(AllTops.Append(Tribe.Squirrel).Except([Plugin.UndeadTribe]).Order(), offered.Order());
