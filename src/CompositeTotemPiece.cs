@@ -15,7 +15,7 @@ public class CatTotem : CompositeTotemPiece
     public override void SetData(DiskCardGame.ItemData data)
     {
         base.SetData(data);
-        GameObject eyes = base.gameObject.FindChild("EYES");
+        GameObject eyes = gameObject.FindChild("EYES");
         if (eyes != null)
         {
             emissiveRenderer = eyes.GetComponent<Renderer>();
@@ -30,7 +30,7 @@ public class FishTotem : CompositeTotemPiece
         base.SetData(data);
         // The child name must match the object name inside the "fish" asset exactly, or the eyes
         // keep the base renderer.
-        GameObject eyes = base.gameObject.FindChild("FishEyes");
+        GameObject eyes = gameObject.FindChild("FishEyes");
         if (eyes != null)
         {
             emissiveRenderer = eyes.GetComponent<Renderer>();
@@ -43,7 +43,7 @@ public class MouseTotem : CompositeTotemPiece
     public override void SetData(DiskCardGame.ItemData data)
     {
         base.SetData(data);
-        GameObject eyes = base.gameObject.FindChild("eyes");
+        GameObject eyes = gameObject.FindChild("eyes");
         if (eyes != null)
         {
             emissiveRenderer = eyes.GetComponent<Renderer>();
@@ -60,7 +60,7 @@ public class ZombieTotem : CompositeTotemPiece
     public override void SetData(DiskCardGame.ItemData data)
     {
         base.SetData(data);
-        GameObject eyes = base.gameObject.FindChild("FishEyes");
+        GameObject eyes = gameObject.FindChild("FishEyes");
         if (eyes != null)
         {
             emissiveRenderer = eyes.GetComponent<Renderer>();
