@@ -252,8 +252,7 @@ namespace BundleOfTotems
         public void AddDevStuff()
         {
             CardInfo squirrel = CardExtensions.CardByName(CardManager.BaseGameCards, "Squirrel");
-            Tribe[] tribes = { GuidManager.GetEnumValue<Tribe>(PluginGuid, "undead") };
-            squirrel.AddTribes(tribes);
+            squirrel.AddTribes(GuidManager.GetEnumValue<Tribe>(PluginGuid, "undead"));
             squirrel.baseHealth = 99;
             squirrel.baseAttack = 1;
 
@@ -268,7 +267,7 @@ namespace BundleOfTotems
         {
             // Art is read from an "Artwork" folder next to the DLL, named after the given path
             // with ".png" added.
-            byte[] bytes = System.IO.File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(Directory), ("Artwork/"), path + ".png"));
+            byte[] bytes = File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(Directory), "Artwork/", path + ".png"));
             // LoadImage resizes the 2x2 placeholder to the PNG's real size.
             Texture2D texture = new Texture2D(2, 2);
             ImageConversion.LoadImage(texture, bytes);
